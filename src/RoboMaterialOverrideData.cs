@@ -93,7 +93,8 @@ namespace Robo
                 m_ColorOverrides = new List<RoboMaterial.ColorOverride>();
             else
                 m_ColorOverrides.Clear();
-            m_ColorOverrides.AddRange(roboMaterial.ColorOverrides);
+            if (roboMaterial.ColorOverrides != null)
+                m_ColorOverrides.AddRange(roboMaterial.ColorOverrides);
         }
 
         public void CopyValuesFrom(RoboMaterialOverrideData roboMaterialOverrideData)

@@ -130,7 +130,7 @@ namespace Robo.Materials
         /// </summary>
         public static Material portAssigmentMaterial
         {
-            get { return s_Instance.m_PortAssignmentMaterial; }
+            get { return instance?.m_PortAssignmentMaterial; }
         }
 
         /// <summary>

@@ -245,8 +245,8 @@ namespace Robo.Materials
             bool bChanged = false;
 
             int overrideIdx = IndexOfOverride(inName);
-            // A name not yet overridden is added with its new colour already set, so the
-            // comparison below only catches edits to existing entries.
+            // A name not yet overridden is added with its new colour already set, so it counts as
+            // changed without the comparison below.
             if (overrideIdx < 0)
             {
                 ArrayUtils.Add(ref m_ColorOverrides, new ColorOverride(inName, inColor));
@@ -257,14 +257,14 @@ namespace Robo.Materials
             ref ColorOverride @override = ref m_ColorOverrides[overrideIdx];
             // Changes made while unreferenced are only stored; Initialize and SyncChanges apply
             // them later.
-            if (@override.themeIndex != inColor.themeIndex || @override.color != (Color)inColor.color)
+            if (bChanged || @override.themeIndex != inColor.themeIndex || @override.color != (Color)inColor.color)
             {
                 bChanged = true;
 
                 @override.themeIndex = inColor.themeIndex;
                 @override.color = inColor.color;
 
-                bool bUpdateSwatch = RefCount.IsReferenced(this) && m_Swatch != null;
+                bool bUpdateSwatch = RefCount.IsReferenced(this);
                 int slotIndex = -1;
                 if (bUpdateSwatch)
                 {
@@ -583,6 +583,8 @@ namespace Robo.Materials
             if (RefCount.IsReferenced(this))
             {
                 m_Definition.AddListener(this);
+                SyncPattern(inbDispatchEvents);
+                SyncTheme(inbDispatchEvents);
 
                 if (m_Swatch != null)
                 {

@@ -137,15 +137,15 @@ namespace Robo.Materials
                         MarkChanged(((uint)1 << i));
                     }
                 }
-
-                // Theme flags are consumed here, and only pending uploads remain. This happens
-                // only when a theme is set. Without one, theme flags persist until OnFree.
-                m_ChangedMask &= ChangeColorMask;
-                // If the theme values turned out unchanged, the queued upload is withdrawn.
-                // WriteChanges passes false because it is already in the middle of an upload.
-                if (m_ChangedMask == 0 && inbCanCancelUpload)
-                    MaterialRuntime.CancelSwatchChanges(this);
             }
+
+            // Theme flags are consumed here, with or without a theme, and only pending uploads
+            // remain.
+            m_ChangedMask &= ChangeColorMask;
+            // If the theme values turned out unchanged, the queued upload is withdrawn.
+            // WriteChanges passes false because it is already in the middle of an upload.
+            if (m_ChangedMask == 0 && inbCanCancelUpload)
+                MaterialRuntime.CancelSwatchChanges(this);
         }
 
         public void WriteChanges(WriteChangesDelegate inUpload)
