@@ -54,6 +54,11 @@ namespace UnityEngine
             return new Color(inColor.r / 255f, inColor.g / 255f, inColor.b / 255f, inColor.a / 255f);
         }
 
+        public override string ToString()
+        {
+            return string.Format("RGBA({0}, {1}, {2}, {3})", r, g, b, a);
+        }
+
         private static byte ToByte(float inChannel)
         {
             return (byte)Math.Round(Math.Clamp(inChannel, 0f, 1f) * 255f);
@@ -76,6 +81,11 @@ namespace UnityEngine
             g = inG;
             b = inB;
             a = inA;
+        }
+
+        public override string ToString()
+        {
+            return string.Format("RGBA({0}, {1}, {2}, {3})", r, g, b, a);
         }
     }
 
