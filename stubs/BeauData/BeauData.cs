@@ -103,7 +103,8 @@ namespace BeauData
         {
             List<T> list = ioArray == null ? null : new List<T>(ioArray);
             ObjectArray(inKey, ref list);
-            ioArray = list?.ToArray();
+            if (m_Reading)
+                ioArray = list?.ToArray();
         }
 
         public void ObjectArray<T>(string inKey, ref List<T> ioList) where T : ISerializedObject, new()

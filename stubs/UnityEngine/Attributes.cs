@@ -39,9 +39,6 @@ namespace UnityEngine.Serialization
     {
         public FormerlySerializedAsAttribute(string inOldName)
         {
-            oldName = inOldName;
         }
-
-        public string oldName { get; }
     }
 }
