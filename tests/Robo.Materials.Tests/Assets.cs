@@ -43,8 +43,8 @@ namespace Robo.Materials.Tests
         /// </summary>
         internal static Color32 Read(int inSwatchId, int inIndex)
         {
-            Vector4 uv = MaterialRuntime.GetSwatchUV(inSwatchId);
-            return Palette.GetPixel((int)Math.Round(uv.x * MaterialRuntime.PaletteSize) + inIndex, (int)Math.Round(uv.y * MaterialRuntime.PaletteSize));
+            (int x, int y) = Position(inSwatchId, inIndex);
+            return Palette.GetPixel(x, y);
         }
 
         /// <summary>
@@ -52,8 +52,14 @@ namespace Robo.Materials.Tests
         /// </summary>
         internal static void Overwrite(int inSwatchId, int inIndex, Color32 inColor)
         {
+            (int x, int y) = Position(inSwatchId, inIndex);
+            Palette.SetPixel(x, y, inColor);
+        }
+
+        private static (int, int) Position(int inSwatchId, int inIndex)
+        {
             Vector4 uv = MaterialRuntime.GetSwatchUV(inSwatchId);
-            Palette.SetPixel((int)Math.Round(uv.x * MaterialRuntime.PaletteSize) + inIndex, (int)Math.Round(uv.y * MaterialRuntime.PaletteSize), inColor);
+            return ((int)Math.Round(uv.x * MaterialRuntime.PaletteSize) + inIndex, (int)Math.Round(uv.y * MaterialRuntime.PaletteSize));
         }
 
         /// <summary>
