@@ -25,7 +25,9 @@ namespace Robo.Example
             Routine.RunFrame();
             Print("Color 2 overridden, theme Alt", component, renderers);
 
+            RoboMaterialSwatch swatch = component.roboMaterial.currentSwatch;
             UnityEngine.Object.Destroy(component);
+            Console.WriteLine("== Destroyed: swatch " + (swatch.IsActive() ? "still in use" : "released"));
         }
 
         private static void Print(string inTitle, RoboMaterialRenderer inComponent, Renderer[] inRenderers)
