@@ -75,6 +75,14 @@ namespace Robo.Example
             return database;
         }
 
+        /// <summary>
+        /// The palette texel of a swatch slot, from the swatch UV that shaders get.
+        /// </summary>
+        public static (int, int) PaletteTexel(Vector4 inSwatchUV, int inIndex)
+        {
+            return ((int)System.Math.Round(inSwatchUV.x * MaterialRuntime.PaletteSize) + inIndex, (int)System.Math.Round(inSwatchUV.y * MaterialRuntime.PaletteSize));
+        }
+
         #endregion // Assets
     }
 }

@@ -44,11 +44,10 @@ namespace Robo.Example
             }
 
             Texture2D palette = (Texture2D)Shader.GetGlobalTexture("_RoboMaterialPalette");
-            int x = (int)Math.Round(swatchUV.x * MaterialRuntime.PaletteSize);
-            int y = (int)Math.Round(swatchUV.y * MaterialRuntime.PaletteSize);
             for (int i = 0; i < MaterialRuntime.SwatchSize; ++i)
             {
-                Color32 texel = palette.GetPixel(x + i, y);
+                (int x, int y) = Host.PaletteTexel(swatchUV, i);
+                Color32 texel = palette.GetPixel(x, y);
                 Console.WriteLine($"  Color {i}: #{texel.r:X2}{texel.g:X2}{texel.b:X2}{texel.a:X2}");
             }
         }

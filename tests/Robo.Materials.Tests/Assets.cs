@@ -1,6 +1,5 @@
 // Shared set-up: the assets are created once, as Unity loads them before any script runs, since
 // the database and the palette are process-wide singletons. Tests run one at a time.
-using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using BeauRoutine;
@@ -43,7 +42,7 @@ namespace Robo.Materials.Tests
         /// </summary>
         internal static Color32 Read(int inSwatchId, int inIndex)
         {
-            (int x, int y) = Position(inSwatchId, inIndex);
+            (int x, int y) = Host.PaletteTexel(MaterialRuntime.GetSwatchUV(inSwatchId), inIndex);
             return Palette.GetPixel(x, y);
         }
 
@@ -52,14 +51,8 @@ namespace Robo.Materials.Tests
         /// </summary>
         internal static void Overwrite(int inSwatchId, int inIndex, Color32 inColor)
         {
-            (int x, int y) = Position(inSwatchId, inIndex);
+            (int x, int y) = Host.PaletteTexel(MaterialRuntime.GetSwatchUV(inSwatchId), inIndex);
             Palette.SetPixel(x, y, inColor);
-        }
-
-        private static (int, int) Position(int inSwatchId, int inIndex)
-        {
-            Vector4 uv = MaterialRuntime.GetSwatchUV(inSwatchId);
-            return ((int)Math.Round(uv.x * MaterialRuntime.PaletteSize) + inIndex, (int)Math.Round(uv.y * MaterialRuntime.PaletteSize));
         }
 
         /// <summary>
