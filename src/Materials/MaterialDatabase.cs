@@ -53,7 +53,7 @@ namespace Robo.Materials
 
             for(int i = 0; i < m_ThemePresets.Length; ++i)
             {
-                if (!m_Themes.ContainsKey(m_ThemePresets[i].theme.name))
+                if (m_ThemePresets[i] != null && !m_Themes.ContainsKey(m_ThemePresets[i].theme.name))
                 {
                     m_Themes.Add(m_ThemePresets[i].theme.name, m_ThemePresets[i].theme);
                 }

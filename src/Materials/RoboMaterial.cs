@@ -329,7 +329,8 @@ namespace Robo.Materials
 
             ArrayUtils.Clear(ref m_ColorOverrides);
 
-            if (bChanged)
+            // Changes made while unreferenced are only stored, as in the setters above.
+            if (bChanged && RefCount.IsReferenced(this))
             {
                 // With no overrides left, SyncChanges rebuilds the swatch from the definition
                 // alone.

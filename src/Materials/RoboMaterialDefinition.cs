@@ -201,8 +201,8 @@ namespace Robo.Materials
         /// </summary>
         public void SetColorSlotToThemeOverrideColor(int inColorIdx, Color inColor)
         {
-            // Theme index -1 tells listeners this is a custom color; the slot's ThemeIndex itself
-            // is left unchanged.
+            // Theme index -1 marks the slot, and tells listeners, that this is a custom color.
+            m_ColorData[inColorIdx].ThemeIndex = -1;
             m_ColorData[inColorIdx].Color = inColor;
             InvokeColorChanged(inColorIdx, -1, inColor);
         }
@@ -258,8 +258,8 @@ namespace Robo.Materials
                 }
             }
 
-            //force update all on properties
-            for (int nColorIdx = 0; nColorIdx <= highBound; ++nColorIdx)
+            //force update all on copied properties
+            for (int nColorIdx = lowColorSlotBound; nColorIdx <= highBound; ++nColorIdx)
             {
                 InvokeColorChanged(nColorIdx, inRoboMaterialDefinition.colorSlots[nColorIdx].ThemeIndex, inRoboMaterialDefinition.colorSlots[nColorIdx].Color);
             }
@@ -293,8 +293,9 @@ namespace Robo.Materials
             m_NameToSlotMap.Clear();
             for (int i = 0; i < m_ColorData.Length; ++i)
             {
-                // With duplicate names the last slot wins.
-                m_NameToSlotMap[m_ColorData[i].Name] = i;
+                // With duplicate names the last slot wins; a slot with no name is not mapped.
+                if (m_ColorData[i].Name != null)
+                    m_NameToSlotMap[m_ColorData[i].Name] = i;
             }
         }
         #endregion // Data Manipulation

@@ -94,6 +94,10 @@ namespace Robo.Materials
                 m_CurrentMaterial.Value.RemoveListener(this);
 
             m_CurrentMaterial.Set(inMaterial);
+            // With no material there is nothing to listen to or apply; the renderers keep what
+            // they show.
+            if (m_CurrentMaterial == null)
+                return;
             m_CurrentMaterial.Value.AddListener(this);
 
             if (s_SharedPropertyBlock == null)

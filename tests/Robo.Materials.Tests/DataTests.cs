@@ -12,7 +12,11 @@ namespace Robo.Materials.Tests
         [Fact]
         public void DatabaseFindsThemesPatternsAndPresets()
         {
-            // As before any other database call.
+            // As before any other database call, with an empty slot among the theme presets.
+            MaterialDatabase database = MaterialRuntime.instance.database;
+            FieldInfo presetsField = typeof(MaterialDatabase).GetField("m_ThemePresets", BindingFlags.NonPublic | BindingFlags.Instance);
+            ColorThemePreset[] presets = (ColorThemePreset[])presetsField.GetValue(database);
+            Host.Fill(database, "m_ThemePresets", new[] { presets[0], null, presets[1] }, "m_Initialized", false);
             typeof(MaterialDatabase).GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Assert.Equal("Ports", MaterialDatabase.portAssigmentMaterial.name);
 
@@ -22,7 +26,8 @@ namespace Robo.Materials.Tests
             Assert.Null(MaterialDatabase.GetTheme(string.Empty));
             Assert.Null(MaterialDatabase.GetPattern("Missing"));
             Assert.Null(MaterialDatabase.GetPattern(null));
-            Assert.Equal(new[] { "Default", "Alt" }, MaterialDatabase.GetAllThemeIds());
+            Assert.Equal(new[] { "Default", null, "Alt" }, MaterialDatabase.GetAllThemeIds());
+            presetsField.SetValue(database, presets);
             Assert.Equal(new[] { "Stripes", "Dots" }, MaterialDatabase.GetAllPatternIds());
             Assert.Equal("Robot", MaterialDatabase.defaultPreset.name);
             Assert.Equal(Host.DefaultPaintThemeGUID, MaterialDatabase.DefaultPaintThemeGUID);

@@ -18,6 +18,8 @@ namespace Robo.Materials.Tests
 
             Assert.Equal(3, definition.IndexOf("Color 3"));
             Assert.Equal(-1, definition.IndexOf("Color 10"));
+            // A new definition's slots have no names yet.
+            Assert.Equal(-1, new RoboMaterialDefinition().IndexOf("Color 1"));
             Assert.Equal(new[] { "pattern Dots" }, recorder.Events);
         }
 
@@ -45,8 +47,12 @@ namespace Robo.Materials.Tests
         {
             RoboMaterialDefinition source = Host.CreateDefinition("Dots", "Default");
             RoboMaterialDefinition copy = new RoboMaterialDefinition();
+            Recorder recorder = new Recorder();
+            copy.AddListener(recorder);
 
             copy.SetColorValuesFrom(source, true, 2, 3);
+
+            Assert.Equal(new[] { "color 2", "color 3", "all colors" }, recorder.Events);
 
             Assert.Null(copy.colorSlots[1].Name);
             Assert.Equal(Host.DefaultColors[3], copy.colorSlots[3].Color);
@@ -57,6 +63,10 @@ namespace Robo.Materials.Tests
             Assert.Equal(source.colorSlots, clone.colorSlots);
             Assert.NotSame(source.colorSlots, clone.colorSlots);
             Assert.Equal(-1, source.CloneAsOverride().colorSlots[1].ThemeIndex);
+
+            // A slot given its own colour keeps it in an override clone.
+            source.SetColorSlotToThemeOverrideColor(2, Host.AltColors[3]);
+            Assert.Equal(Host.AltColors[3], source.CloneAsOverride().colorSlots[2].Color);
         }
     }
 }

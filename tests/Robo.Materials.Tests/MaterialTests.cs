@@ -85,6 +85,12 @@ namespace Robo.Materials.Tests
             Assert.True(material.Value.ClearAllColorOverrides());
             Assert.Equal((Color32)definition.colorSlots[5].Color, Assets.Texel(swatch, 5));
             material.Set(null);
+
+            // A loaded material has no definition until it is first referenced.
+            RoboMaterial loaded = new RoboMaterial();
+            loaded.OverrideColor("Color 1", Assets.Yellow);
+            Assert.True(loaded.ClearAllColorOverrides());
+            Assert.Null(loaded.currentSwatch);
         }
 
         [Fact]

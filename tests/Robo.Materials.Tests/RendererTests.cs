@@ -47,6 +47,11 @@ namespace Robo.Materials.Tests
 
             component.SetOverridePattern(null);
             Assert.Equal("Stripes", renderer.sharedMaterial.name);
+
+            RoboMaterialSwatch swatch = component.roboMaterial.currentSwatch;
+            component.roboMaterial = null;
+            Assert.Null(component.roboMaterial);
+            Assert.False(swatch.IsActive());
             Object.Destroy(component);
             Object.Destroy(other);
         }
