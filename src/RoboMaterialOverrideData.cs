@@ -106,7 +106,8 @@ namespace Robo
                 m_ColorOverrides = new List<RoboMaterial.ColorOverride>();
             else
                 m_ColorOverrides.Clear();
-            m_ColorOverrides.AddRange(roboMaterialOverrideData.ColorOverrides);
+            if (roboMaterialOverrideData.ColorOverrides != null)
+                m_ColorOverrides.AddRange(roboMaterialOverrideData.ColorOverrides);
         }
         
         /// <summary>
@@ -115,7 +116,8 @@ namespace Robo
         public RoboMaterialOverrideData Clone()
         {
             List<RoboMaterial.ColorOverride> newColorOverrides = new List<RoboMaterial.ColorOverride>();
-            newColorOverrides.AddRange(m_ColorOverrides);
+            if (m_ColorOverrides != null)
+                newColorOverrides.AddRange(m_ColorOverrides);
 
             RoboMaterialOverrideData newrm = new RoboMaterialOverrideData(m_ThemeOverrideId, m_PatternOverrideId, newColorOverrides.ToArray());
             return newrm;

@@ -261,7 +261,7 @@ namespace Robo.Materials
             //force update all on copied properties
             for (int nColorIdx = lowColorSlotBound; nColorIdx <= highBound; ++nColorIdx)
             {
-                InvokeColorChanged(nColorIdx, inRoboMaterialDefinition.colorSlots[nColorIdx].ThemeIndex, inRoboMaterialDefinition.colorSlots[nColorIdx].Color);
+                InvokeColorChanged(nColorIdx, m_ColorData[nColorIdx].ThemeIndex, m_ColorData[nColorIdx].Color);
             }
             InvokeAllColorsChanged();
         }

@@ -48,7 +48,7 @@ namespace Robo.Materials
             if (targetIndex != inThemeIndex)
             {
                 targetIndex = inThemeIndex;
-                MarkChanged(ChangeThemeMask << inColorIndex);
+                MarkChanged(ChangeThemeOffset << inColorIndex);
             }
         }
 
@@ -62,7 +62,7 @@ namespace Robo.Materials
             {
                 targetIndex = INDEX_NOT_SET;
                 targetColor = inColor;
-                MarkChanged((ChangeThemeMask << inColorIndex) | (ChangeColorMask << inColorIndex));
+                MarkChanged((ChangeThemeOffset << inColorIndex) | (ChangeColorOffset << inColorIndex));
             }
         }
 

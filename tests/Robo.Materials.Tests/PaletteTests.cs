@@ -114,6 +114,7 @@ namespace Robo.Materials.Tests
             Assert.Equal(stale, Assets.Read(swatch.id, 5));
 
             swatch.SetCustomColor(7, Assets.Yellow);
+            swatch.SetCustomColor(8, Assets.Yellow);
             Assert.Equal(Assets.Yellow, Assets.Texel(swatch, 7));
             Assert.NotEqual(stale, Assets.Read(swatch.id, 5));
             MaterialRuntime.DestroySwatch(swatch);
