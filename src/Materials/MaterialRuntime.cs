@@ -17,7 +17,7 @@ namespace Robo.Materials
                 if (s_Instance == null)
                 {
                     s_Instance = new MaterialRuntime();
-                    s_Instance?.Initialize();
+                    s_Instance.Initialize();
                 }
                 return s_Instance;
             }
@@ -67,11 +67,10 @@ namespace Robo.Materials
 
         private void UploadSwatchToPaletteTexture(int inId, Color32[] inColors, int inChangeIndex)
         {
-            int id = inId;
             // Each swatch is one row of SwatchSize texels, so 102 swatches fit per row; id 205
             // maps to x = (205 % 102) * 10 = 10, y = 205 / 102 = 2.
-            int x = (id % SwatchesPerRow) * SwatchSize;
-            int y = (id / SwatchesPerRow);
+            int x = (inId % SwatchesPerRow) * SwatchSize;
+            int y = (inId / SwatchesPerRow);
 
             // A change index of -1 writes all SwatchSize texels of the swatch; any other value
             // writes only that one slot, so inColors must hold at least SwatchSize entries either
@@ -116,9 +115,8 @@ namespace Robo.Materials
         /// </summary>
         static public Vector4 GetSwatchUV(int inId)
         {
-            int id = inId;
-            float x = (id % SwatchesPerRow) * SwatchSize * PaletteTexelSize;
-            float y = (id / SwatchesPerRow) * PaletteTexelSize;
+            float x = (inId % SwatchesPerRow) * SwatchSize * PaletteTexelSize;
+            float y = (inId / SwatchesPerRow) * PaletteTexelSize;
             return new Vector4(x, y, 0, 0);
         }
 
