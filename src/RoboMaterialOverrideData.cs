@@ -119,8 +119,7 @@ namespace Robo
             if (m_ColorOverrides != null)
                 newColorOverrides.AddRange(m_ColorOverrides);
 
-            RoboMaterialOverrideData newrm = new RoboMaterialOverrideData(m_ThemeOverrideId, m_PatternOverrideId, newColorOverrides.ToArray());
-            return newrm;
+            return new RoboMaterialOverrideData(m_ThemeOverrideId, m_PatternOverrideId, newColorOverrides.ToArray());
         }
         
         /// <summary>

@@ -257,7 +257,7 @@ namespace Robo.Materials
             ref ColorOverride @override = ref m_ColorOverrides[overrideIdx];
             // Changes made while unreferenced are only stored; Initialize and SyncChanges apply
             // them later.
-            if (bChanged || @override.themeIndex != inColor.themeIndex || @override.color != (Color)inColor.color)
+            if (bChanged || @override.themeIndex != inColor.themeIndex || @override.color != inColor.color)
             {
                 bChanged = true;
 
@@ -478,7 +478,7 @@ namespace Robo.Materials
                 }
 
                 // handle definition
-                for (int i = 0; i < 10; ++i)
+                for (int i = 0; i < RoboMaterialSwatch.ColorCount; ++i)
                 {
                     if ((uSetMask & (1U << i)) != 0)
                         continue;

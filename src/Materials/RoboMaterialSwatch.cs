@@ -134,7 +134,7 @@ namespace Robo.Materials
                     {
                         m_Colors[i] = currentSource;
                         // Sets the upload bit for this slot only.
-                        MarkChanged(((uint)1 << i));
+                        MarkChanged(ChangeColorOffset << i);
                     }
                 }
             }
