@@ -68,14 +68,14 @@ namespace Robo.Materials
             MaterialDatabase instance = MaterialDatabase.instance;
             if (instance)
             {
-                ColorThemePreset[] stagingAreas = instance.m_ThemePresets;
-                string[] stagingAreaIds = new string[stagingAreas.Length];
-                for (int i = 0; i < stagingAreas.Length; ++i)
+                ColorThemePreset[] themePresets = instance.m_ThemePresets;
+                string[] themeIds = new string[themePresets.Length];
+                for (int i = 0; i < themePresets.Length; ++i)
                 {
-                    if(stagingAreas[i] != null)
-                        stagingAreaIds[i] = stagingAreas[i].theme.name;
+                    if(themePresets[i] != null)
+                        themeIds[i] = themePresets[i].theme.name;
                 }
-                return stagingAreaIds;
+                return themeIds;
             }
 
             return null;
@@ -112,14 +112,14 @@ namespace Robo.Materials
             MaterialDatabase instance = MaterialDatabase.instance;
             if (instance)
             {
-                Material[] stagingAreas = instance.m_PatternMaterials;
-                string[] stagingAreaIds = new string[stagingAreas.Length];
-                for (int i = 0; i < stagingAreas.Length; ++i)
+                Material[] patternMaterials = instance.m_PatternMaterials;
+                string[] patternIds = new string[patternMaterials.Length];
+                for (int i = 0; i < patternMaterials.Length; ++i)
                 {
-                    if (stagingAreas[i] != null)
-                        stagingAreaIds[i] = stagingAreas[i].name;
+                    if (patternMaterials[i] != null)
+                        patternIds[i] = patternMaterials[i].name;
                 }
-                return stagingAreaIds;
+                return patternIds;
             }
 
             return null;

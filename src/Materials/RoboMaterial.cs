@@ -17,10 +17,10 @@ namespace Robo.Materials
 
         public RoboMaterial(RoboMaterialDefinition inDefinition) : this(inDefinition, false) { }
 
-        private RoboMaterial(RoboMaterialDefinition inDefinition, bool inbReadOnly)
+        private RoboMaterial(RoboMaterialDefinition inDefinition, bool inbIsDefaultSwatch)
         {
             m_Definition = inDefinition;
-            m_IsDefaultSwatch = inbReadOnly;
+            m_IsDefaultSwatch = inbIsDefaultSwatch;
         }
 
         static public RoboMaterial CreateDefaultMaterial(RoboMaterialDefinition inDefinition)

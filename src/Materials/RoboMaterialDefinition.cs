@@ -23,7 +23,7 @@ namespace Robo.Materials
 
         #endregion // Constructors
 
-        #region Synchronization
+        #region Color Slots
 
         [Serializable]
         public struct ColorSlot : ISerializedObject, ISerializedVersion
@@ -60,7 +60,7 @@ namespace Robo.Materials
             public int themeIndex;
             public bool useCustomColor;
         }
-        #endregion // RoboColor
+        #endregion // Color Slots
 
         #region Clone
         public RoboMaterialDefinition Clone()
@@ -197,7 +197,7 @@ namespace Robo.Materials
         #region Data Manipulation
 
         /// <summary>
-        /// Sets color slot to theme overrid color
+        /// Sets color slot to theme override color
         /// </summary>
         public void SetColorSlotToThemeOverrideColor(int inColorIdx, Color inColor)
         {
@@ -232,7 +232,7 @@ namespace Robo.Materials
         /// </summary>
         public void SetColorValuesFrom(RoboMaterialDefinition inRoboMaterialDefinition, bool asOverride = true, int lowColorSlotBound = 0, int highColorSlotBoundInclusive = 9)
         {
-            // always coy back overrides
+            // always copy back overrides
             int highBound = Math.Min(inRoboMaterialDefinition.colorSlots.Length - 1, highColorSlotBoundInclusive);
             for (int nColorIdx = lowColorSlotBound; nColorIdx <= highBound; ++nColorIdx)
             {
@@ -243,15 +243,15 @@ namespace Robo.Materials
             if (asOverride)
             {
                 //get the theme for the none theme override colors
-                ColorTheme nTheme = MaterialDatabase.GetTheme(inRoboMaterialDefinition.themeID);
+                ColorTheme sourceTheme = MaterialDatabase.GetTheme(inRoboMaterialDefinition.themeID);
 
                 for (int nColorIdx = lowColorSlotBound; nColorIdx <= highBound; ++nColorIdx)
                 {
                     //for override everything back to std theme colors so it can resync with the structure
-                    if (nTheme != null)
+                    if (sourceTheme != null)
                     {
-                        if (m_ColorData[nColorIdx].ThemeIndex >= 0 && m_ColorData[nColorIdx].ThemeIndex < nTheme.colors.Length)
-                            m_ColorData[nColorIdx].Color = nTheme.colors[m_ColorData[nColorIdx].ThemeIndex];
+                        if (m_ColorData[nColorIdx].ThemeIndex >= 0 && m_ColorData[nColorIdx].ThemeIndex < sourceTheme.colors.Length)
+                            m_ColorData[nColorIdx].Color = sourceTheme.colors[m_ColorData[nColorIdx].ThemeIndex];
                     }
 
                     m_ColorData[nColorIdx].ThemeIndex = -1;
